@@ -139,8 +139,8 @@ public sealed class LogWindow : Window
             const string vt = "\u0001";   // verbose marker
             IEnumerable<string> lines = _events;
             if (!BetaLog.Verbose)
-                lines = lines.Where(l => !l.StartsWith(vt));
-            lines = lines.Select(l => l.StartsWith(vt) ? l.Substring(vt.Length) : l);
+                lines = lines.Where(l => !l.StartsWith(vt, StringComparison.Ordinal));
+            lines = lines.Select(l => l.StartsWith(vt, StringComparison.Ordinal) ? l.Substring(vt.Length) : l);
             _box.Text = string.Join("\n", lines);
             if (_follow) ScrollEnd();
         });
@@ -173,7 +173,7 @@ public sealed class LogWindow : Window
                 const string vt = "\u0001";
                 // Saves every event, verbose included, whatever the current filter.
                 File.WriteAllText(path, string.Join("\n",
-                    _events.Select(l => l.StartsWith(vt) ? l.Substring(vt.Length) : l)));
+                    _events.Select(l => l.StartsWith(vt, StringComparison.Ordinal) ? l.Substring(vt.Length) : l)));
             }
         }
         catch { /* best effort */ }
