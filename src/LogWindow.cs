@@ -156,7 +156,7 @@ public sealed class LogWindow : Window
 
     private async Task Download()
     {
-        // Picker or write failures are swallowed with no message to the user.
+        // A picker or write failure is shown as an event in the window's list.
         try
         {
             var file = await StorageProvider.SaveFilePickerAsync(new FilePickerSaveOptions
@@ -176,7 +176,11 @@ public sealed class LogWindow : Window
                     _events.Select(l => l.StartsWith(vt, StringComparison.Ordinal) ? l.Substring(vt.Length) : l)));
             }
         }
-        catch { /* best effort */ }
+        catch (Exception ex)
+        {
+            _events.Add(Loc.T("log.save") + ": " + ex.Message);
+            Refresh();
+        }
     }
 
     protected override void OnClosing(WindowClosingEventArgs e)
