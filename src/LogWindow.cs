@@ -136,11 +136,11 @@ public sealed class LogWindow : Window
         // Posting to the UI thread lets callers refresh from any thread.
         Dispatcher.UIThread.Post(() =>
         {
-            const string vt = "\u0001";   // verbose marker
+            const string verboseMarker = "\u0001";
             IEnumerable<string> lines = _events;
             if (!BetaLog.Verbose)
-                lines = lines.Where(l => !l.StartsWith(vt, StringComparison.Ordinal));
-            lines = lines.Select(l => l.StartsWith(vt, StringComparison.Ordinal) ? l.Substring(vt.Length) : l);
+                lines = lines.Where(l => !l.StartsWith(verboseMarker, StringComparison.Ordinal));
+            lines = lines.Select(l => l.StartsWith(verboseMarker, StringComparison.Ordinal) ? l.Substring(verboseMarker.Length) : l);
             _box.Text = string.Join("\n", lines);
             if (_follow) ScrollEnd();
         });
@@ -170,10 +170,10 @@ public sealed class LogWindow : Window
             var path = file?.TryGetLocalPath();
             if (path != null)
             {
-                const string vt = "\u0001";
+                const string verboseMarker = "\u0001";
                 // Saves every event, verbose included, whatever the current filter.
                 File.WriteAllText(path, string.Join("\n",
-                    _events.Select(l => l.StartsWith(vt, StringComparison.Ordinal) ? l.Substring(vt.Length) : l)));
+                    _events.Select(l => l.StartsWith(verboseMarker, StringComparison.Ordinal) ? l.Substring(verboseMarker.Length) : l)));
             }
         }
         catch (Exception ex)
