@@ -162,7 +162,7 @@ public sealed class LogWindow : Window
             var file = await StorageProvider.SaveFilePickerAsync(new FilePickerSaveOptions
             {
                 Title = Loc.T("log.save"),
-                SuggestedFileName = "remote-enet-" + System.DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".txt",
+                SuggestedFileName = "remote-enet-" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + ".txt",
                 DefaultExtension = "txt"
             });
             // Null when the dialog is cancelled or the chosen location has no local path; nothing
